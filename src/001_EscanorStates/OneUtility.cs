@@ -114,7 +114,7 @@ namespace Escanor
 
             search.minAngleFilter = 0f;
             search.maxAngleFilter = 40;
-            search.searchOrigin = GetAimRay().origin;
+            search.searchOrigin = characterBody.corePosition;
             search.searchDirection = dir;
             search.minDistanceFilter = 0f;
             search.maxDistanceFilter = 40;

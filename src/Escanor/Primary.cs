@@ -163,7 +163,7 @@ namespace Escanor
       {
         if (base.inputBank.skill1.down && comboState != ComboState.Attack2)
         {
-          Primary escanorAttack = new Primary();
+          Primary escanorAttack = (Primary)Activator.CreateInstance(GetType());
           escanorAttack.comboState = this.comboState + 1;
           escanorAttack.punch = punch;
           outer.SetNextState(escanorAttack);

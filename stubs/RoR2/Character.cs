@@ -450,6 +450,13 @@ namespace RoR2
     {
         public Transform modelTransform, modelBaseTransform;
         public bool dontReleaseModelOnDeath, autoUpdateModelTransform, dontDetatchFromParent, noCorpse, normalizeToFloor, preserveModel;
+        private void Start()
+        {
+            if (!modelTransform || dontDetatchFromParent) return;
+            var scale = modelTransform.lossyScale;
+            modelTransform.ignoreParentScale = true;
+            modelTransform.localScale = scale;
+        }
     }
 
     public class ChildLocator : MonoBehaviour, UnityEngine.RoR2ChildLocatorHook

@@ -13,7 +13,7 @@ public static class AkSoundEngine
     /// <summary>Every event posted, in order: its id (uint) or name (string), and the object it was posted on.</summary>
     public static readonly List<(object eventId, GameObject target)> posted = new List<(object, GameObject)>();
     private static uint playingId;
-    public static uint PostEvent(uint eventId, GameObject gameObject) { posted.Add((eventId, gameObject)); return ++playingId; }
+    public static uint PostEvent(uint eventId, GameObject gameObject) { if (eventId != 0) posted.Add((eventId, gameObject)); return ++playingId; }
     public static uint PostEvent(string eventName, GameObject gameObject) { if (!string.IsNullOrEmpty(eventName)) posted.Add((eventName, gameObject)); return ++playingId; }
     public static void StopPlayingID(uint id) { }
 }

@@ -176,12 +176,12 @@ namespace RoR2
             g.AddComponent<TeamComponent>();
             g.AddComponent<HealthComponent>();
             g.AddComponent<InputBankTest>();
+            g.AddComponent<CharacterMotor>();
+            g.AddComponent<KinematicCharacterMotor>();
             Machine(g, "Body", typeof(GenericCharacterMain), typeof(GenericCharacterMain));
             Machine(g, "Weapon", typeof(Idle), typeof(Idle));
             Machine(g, "Slide", typeof(Idle), typeof(Idle));
             g.AddComponent<CharacterDirection>();
-            g.AddComponent<CharacterMotor>();
-            g.AddComponent<KinematicCharacterMotor>();
             g.AddComponent<Rigidbody>();
             g.AddComponent<CameraTargetParams>();
             g.AddComponent<Interactor>();
@@ -230,7 +230,7 @@ namespace RoR2
             var hurtbox = Child(model, "HurtBox", new Vector3(0, 1f, 0));
             hurtbox.layer = LayerIndex.entityPrecise.intVal;
             var capsule = hurtbox.AddComponent<CapsuleCollider>();
-            capsule.radius = 0.8f; capsule.height = 2f;
+            capsule.radius = 1f; capsule.height = 2.5f;
             var hb = hurtbox.AddComponent<HurtBox>();
             hb.healthComponent = g.GetComponent<HealthComponent>();
             hb.isBullseye = true;

@@ -130,7 +130,7 @@ namespace UnityEngine
                 if (!events.TryGetValue(state, out var list)) continue;
                 foreach (var e in list)
                 {
-                    if (e.time > t0 && e.time <= t1 + 1e-5f && playing[layer].state == state) Engine.SendMessage(gameObject, e.method);
+                    if (e.time > t0 + 1e-4f && e.time <= t1 + 1e-4f && playing[layer].state == state) Engine.SendMessage(gameObject, e.method);
                 }
             }
         }

@@ -208,7 +208,9 @@ namespace UnityEngine
         }
         public Transform FindDeep(string n) => n == name ? this : children.Select(c => c.FindDeep(n)).FirstOrDefault(t => t != null);
 
-        public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
+        /// <summary>Set on a model that RoR2's ModelLocator detaches: it follows its parent's position and rotation, not its scale.</summary>
+        internal bool ignoreParentScale;
+        public Vector3 lossyScale => _parent == null || ignoreParentScale ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
         public Quaternion rotation
         {
             get => _parent == null ? localRotation : _parent.rotation * localRotation;
@@ -271,8 +273,13 @@ namespace UnityEngine
             stepping = true;
             Time.fixedTime += Time.fixedDeltaTime;
             Time.deltaTime = Time.fixedDeltaTime;
-            foreach (var c in Runnable()) if (!c.started) { c.started = true; Call(c, "Start"); }
-            foreach (var c in Runnable()) Call(c, "FixedUpdate");
+            for (int i = 0; i < live.Count; i++)
+            {
+                var c = live[i];
+                if (!IsRunnable(c)) continue;
+                if (!c.started) { c.started = true; Call(c, "Start"); }
+                if (IsRunnable(c)) Call(c, "FixedUpdate");
+            }
             onFixedStep?.Invoke();
             Physics.Simulate(Time.fixedDeltaTime);
             Time.time = Time.fixedTime;
@@ -284,7 +291,8 @@ namespace UnityEngine
             live.RemoveAll(c => !c);
         }
 
-        private static List<Component> Runnable() => live.Where(c => c && c is Behaviour b && b.enabled && c.gameObject.activeInHierarchy && c.gameObject.inScene).ToList();
+        private static bool IsRunnable(Component c) => c && c is Behaviour b && b.enabled && c.gameObject.activeInHierarchy && c.gameObject.inScene;
+        private static List<Component> Runnable() => live.Where(IsRunnable).ToList();
 
         internal static MethodInfo Find(Type type, string name)
         {

@@ -117,7 +117,7 @@ namespace Escanor
         {
             if (self && self.body)
             {
-                if (damageInfo.damageType == (DamageType.Stun1s | DamageType.Freeze2s) && damageInfo.attacker)
+                if (damageInfo.damageType == (DamageType.Stun1s | DamageType.BypassBlock) && damageInfo.attacker)
                 {
                     DotController.InflictDot(self.gameObject, damageInfo.attacker, DotIndex.Burn, 10, 3, uint.MaxValue);
                 }
