@@ -163,7 +163,9 @@ namespace Example
         private static string Describe(CharacterBody b)
         {
             var buffs = b.activeBuffs.Select(d => d.name + (b.GetTimedBuffRemaining(d) > 0 ? $"({b.GetTimedBuffRemaining(d):0.00}s)" : "")).ToList();
-            return $"{b.name} pos {b.transform.position} hp {b.healthComponent.health:0.##}/{b.maxHealth:0.##} buffs [{string.Join(" ", buffs)}]";
+            var burn = b.GetComponent<BurnEffectController>();
+            var flames = burn ? $" burnShape {(burn.burnEffectInstances.All(f => f.GetComponent<ParticleSystem>().shape.enabled) ? "on" : "off")}" : "";
+            return $"{b.name} pos {b.transform.position} hp {b.healthComponent.health:0.##}/{b.maxHealth:0.##} buffs [{string.Join(" ", buffs)}]{flames}";
         }
 
         private string PlayerDetails(CharacterBody b)
@@ -178,8 +180,6 @@ namespace Example
             var target = tracker && tracker.trackingTarget ? tracker.trackingTarget.healthComponent.body.name + " " + tracker.trackingTarget.healthComponent.body.transform.position : "none";
             var line = $" {machines} stocks [{stocks}] skin {b.skinIndex} ({worn}) sunshine \"{(bar ? bar.text : "")}\" target {target}";
             if (teleport && teleport.Networktarget == b.gameObject) line += $" glowShape {(teleport.bodyGlowParticles.shape.enabled ? "on" : "off")}";
-            var burn = b.GetComponent<BurnEffectController>();
-            if (burn) line += $" burnShape {(burn.burnEffectInstances.All(f => f.GetComponent<ParticleSystem>().shape.enabled) ? "on" : "off")}";
             return line;
         }
 

@@ -288,6 +288,7 @@ namespace RoR2
         private CharacterBody body;
         public event Action<CharacterBody> onBodyStart;
 
+        private void Awake() => loadout = new Loadout();
         public CharacterBody GetBody() => body;
         public GameObject GetBodyObject() => body ? body.gameObject : null;
 
