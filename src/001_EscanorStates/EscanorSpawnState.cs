@@ -7,15 +7,18 @@ namespace Escanor
         public override void OnEnter()
         {
             base.OnEnter();
+            AkSoundEngine.PostEvent(SpawnSound(), gameObject);
+        }
+
+        protected virtual uint SpawnSound()
+        {
             MasterBehaviour masterBehaviour = characterBody.master ? characterBody.master.GetComponent<MasterBehaviour>() : null;
             if (masterBehaviour && masterBehaviour.justDetransformed)
             {
                 masterBehaviour.justDetransformed = false;
+                return 0;
             }
-            else
-            {
-                AkSoundEngine.PostEvent(Sounds.Play_Escanor_VO_EscanorLaugh, gameObject);
-            }
+            return Sounds.Play_Escanor_VO_EscanorLaugh;
         }
 
         public override void FixedUpdate()
@@ -33,26 +36,11 @@ namespace Escanor
         }
     }
 
-    class FastSpawnState : EscanorState
+    class FastSpawnState : EscanorSpawnState
     {
-        public override void OnEnter()
+        protected override uint SpawnSound()
         {
-            base.OnEnter();
-            AkSoundEngine.PostEvent(Sounds.Play_Escanor_VO_TheOneLaugh, gameObject);
-        }
-
-        public override void FixedUpdate()
-        {
-            base.FixedUpdate();
-            if (isAuthority)
-            {
-                outer.SetNextStateToMain();
-            }
-        }
-
-        public override InterruptPriority GetMinimumInterruptPriority()
-        {
-            return InterruptPriority.Death;
+            return Sounds.Play_Escanor_VO_TheOneLaugh;
         }
     }
 }
