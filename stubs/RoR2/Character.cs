@@ -114,7 +114,6 @@ namespace RoR2
         private GameObject _masterObject;
         private Dictionary<BuffDef, int> buffs = new Dictionary<BuffDef, int>();
         private List<(BuffDef def, float timer)> timedBuffs = new List<(BuffDef, float)>();
-        private bool statsDirty;
 
         public GameObject masterObject { get => _masterObject; set { _masterObject = value; UpdateMasterLink(); } }
         public CharacterMaster master => _masterObject ? _masterObject.GetComponent<CharacterMaster>() : null;
@@ -162,7 +161,6 @@ namespace RoR2
                 if (timer <= 0) { timedBuffs.RemoveAt(i); RemoveBuff(def); }
                 else timedBuffs[i] = (def, timer);
             }
-            if (statsDirty) RecalculateStats();
         }
 
         public void UpdateMasterLink() => On.RoR2.CharacterBody.InvokeUpdateMasterLink(this, self =>
@@ -202,12 +200,10 @@ namespace RoR2
 
         public void SetAimTimer(float duration) => aimTimer = duration;
         public bool RollCrit() => Util.CheckRoll(crit, master);
-        public void MarkAllStatsDirty() => statsDirty = true;
 
         /// <summary>Stats from base and level, with R2API's GetStatCoefficients hooks' additions.</summary>
         public void RecalculateStats()
         {
-            statsDirty = false;
             var args = new RecalculateStatsAPI.StatHookEventArgs();
             RecalculateStatsAPI.Invoke(this, args);
             float lv = level - 1;
@@ -309,12 +305,6 @@ namespace RoR2
             body.healthComponent.health = body.maxHealth;
             onBodyStart?.Invoke(body);
             return body;
-        }
-
-        public void DestroyBody()
-        {
-            if (body) Destroy(body.gameObject);
-            body = null;
         }
 
         /// <summary>Swaps the body for another of the catalog's, in place.</summary>

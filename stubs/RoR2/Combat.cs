@@ -142,7 +142,6 @@ namespace RoR2
             else if (sortMode == SortMode.Angle) candidates = candidates.OrderBy(ang).ToList();
             else if (sortMode == SortMode.DistanceAndAngle) candidates = candidates.OrderBy(h => -Vector3.Dot(searchDirection.normalized, (h.transform.position - searchOrigin).normalized) * dist(h)).ToList();
         }
-        public void FilterOutGameObject(GameObject g) => candidates.RemoveAll(h => h.healthComponent.gameObject == g);
         public IEnumerable<HurtBox> GetResults() => candidates;
     }
 

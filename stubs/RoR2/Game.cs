@@ -20,18 +20,11 @@ public static class AkSoundEngine
 
 namespace UnityEngine
 {
-    public static class Random
-    {
-        public static System.Random rng = new System.Random(0);
-        public static float value => (float)rng.NextDouble();
-        public static float Range(float min, float max) => min + value * (max - min);
-        public static int Range(int min, int max) => rng.Next(min, max);
-    }
+    /// <summary>Named by the mod's sources, which draw their numbers from RoR2Application.rng.</summary>
+    public static class Random { }
 
     public static class Debug
     {
-        public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.Error.WriteLine(message);
         public static void LogError(object message) => Console.Error.WriteLine(message);
     }
 }
@@ -101,7 +94,6 @@ namespace RoR2
     {
         internal static readonly List<SurvivorDef> survivors = new List<SurvivorDef>();
         public static IEnumerable<SurvivorDef> allSurvivorDefs => survivors;
-        public static SurvivorDef FindSurvivorDefFromBody(GameObject body) => survivors.FirstOrDefault(s => s.bodyPrefab == body);
     }
 
     public static class BodyCatalog

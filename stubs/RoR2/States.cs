@@ -68,7 +68,6 @@ namespace EntityStates
             a.Play(animationStateName, a.GetLayerIndex(layerName));
         }
         protected void PlayCrossfade(string layerName, string animationStateName, string playbackRateParam, float duration, float crossfadeDuration) => PlayAnimation(layerName, animationStateName, playbackRateParam, duration);
-        protected void PlayCrossfade(string layerName, string animationStateName, float crossfadeDuration) => PlayAnimation(layerName, animationStateName);
     }
 
     public class Uninitialized : EntityState { }
@@ -351,7 +350,6 @@ namespace RoR2
             skillDef.OnExecute(this);
             return true;
         }
-        public void DeductStock(int count) => stock = Mathf.Max(0, stock - count);
         /// <summary>Refills the stock and restarts the cooldown.</summary>
         public void Reset()
         {

@@ -184,9 +184,6 @@ namespace UnityEngine.Networking
         internal readonly List<object> values = new List<object>();
         public void Write(byte b) => values.Add(b);
         public void Write(bool b) => values.Add(b);
-        public void Write(int i) => values.Add(i);
-        public void Write(float f) => values.Add(f);
-        public void Write(Vector3 v) => values.Add(v);
     }
 
     public class NetworkReader
@@ -195,9 +192,6 @@ namespace UnityEngine.Networking
         public NetworkReader(NetworkWriter writer) { values = new Queue<object>(writer.values); }
         public byte ReadByte() => (byte)values.Dequeue();
         public bool ReadBoolean() => (bool)values.Dequeue();
-        public int ReadInt32() => (int)values.Dequeue();
-        public float ReadSingle() => (float)values.Dequeue();
-        public Vector3 ReadVector3() => (Vector3)values.Dequeue();
     }
 }
 

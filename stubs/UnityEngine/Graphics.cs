@@ -89,7 +89,6 @@ namespace UnityEngine
     }
 
     public class Projector : Behaviour { public Material material; }
-    public class Light : Behaviour { public Color color; public float intensity = 1, range = 10; }
 
     public class Animator : Behaviour
     {
@@ -105,20 +104,14 @@ namespace UnityEngine
         public void SetFloat(string n, float v) => parameters[n] = v;
         public bool GetBool(string n) => parameters.TryGetValue(n, out var v) && v is bool b && b;
         public void SetBool(string n, bool v) => parameters[n] = v;
-        public int GetInteger(string n) => parameters.TryGetValue(n, out var v) && v is int i ? i : 0;
-        public void SetInteger(string n, int v) => parameters[n] = v;
         public void SetTrigger(string n) => parameters[n] = true;
-        public void ResetTrigger(string n) => parameters.Remove(n);
 
         public int GetLayerIndex(string layerName)
         {
             if (!layers.Contains(layerName)) layers.Add(layerName);
             return layers.IndexOf(layerName);
         }
-        public string GetLayerName(int layer) => layer >= 0 && layer < layers.Count ? layers[layer] : "";
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => playing[layer] = (stateName, 0f);
-        public void CrossFadeInFixedTime(string stateName, float duration, int layer = -1) => Play(stateName, layer);
-        public string CurrentState(int layer) => playing.TryGetValue(layer, out var p) ? p.state : null;
 
         public void Update(float deltaTime)
         {

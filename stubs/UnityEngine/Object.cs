@@ -111,7 +111,6 @@ namespace UnityEngine
             foreach (var c in g.components) if (c is T t && c) list.Add(t);
             foreach (var child in g.transform.children.ToArray()) Collect(child.gameObject, list, includeInactive);
         }
-        public static GameObject Find(string name) => Engine.SceneRoots().SelectMany(r => r.GetComponentsInChildren<Transform>(true)).FirstOrDefault(t => t.name == name)?.gameObject;
     }
 
     public class Component : Object
@@ -130,7 +129,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
     }
 
     public class Behaviour : Component
@@ -149,19 +147,11 @@ namespace UnityEngine
                 }
             }
         }
-        public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(this);
-        public void Invoke(string methodName, float time) => StartCoroutine(InvokeLater(methodName, time));
-        private IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Engine.Call(this, methodName);
-        }
     }
 
     public sealed class Coroutine { internal IEnumerator routine; internal MonoBehaviour owner; internal float resumeAt; }
@@ -175,7 +165,6 @@ namespace UnityEngine
         public Vector3 localPosition;
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
-        public int hierarchyCount => children.Count;
 
         public Transform parent { get => _parent; set => SetParent(value, true); }
         public Transform root => _parent == null ? this : _parent.root;
@@ -235,9 +224,7 @@ namespace UnityEngine
             return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
         }
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         public void Rotate(Vector3 axis, float angle) => localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
-        public void LookAt(Vector3 worldPosition) => forward = worldPosition - position;
     }
 
     public static class Time
@@ -380,7 +367,6 @@ namespace UnityEngine
             Advance(co);
             return co;
         }
-        internal static void StopCoroutines(MonoBehaviour owner) => coroutines.RemoveAll(co => co.owner == owner);
         private static void Advance(Coroutine co)
         {
             if (!co.owner || !co.routine.MoveNext()) { coroutines.Remove(co); return; }

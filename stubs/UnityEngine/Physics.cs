@@ -91,7 +91,6 @@ namespace UnityEngine
         public GameObject gameObject => collider ? collider.gameObject : null;
         internal ContactPoint[] contacts;
         public ContactPoint GetContact(int index) => contacts[index];
-        public int contactCount => contacts.Length;
     }
 
     public class Rigidbody : Component
@@ -114,7 +113,6 @@ namespace UnityEngine
                 default: velocity += force; break;
             }
         }
-        public void MovePosition(Vector3 p) => transform.position = p;
         internal readonly HashSet<Collider> touching = new HashSet<Collider>();
         internal bool onGround;
     }
