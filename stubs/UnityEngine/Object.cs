@@ -238,14 +238,13 @@ namespace UnityEngine
 
     public static class Resources
     {
-        public static Object[] FindObjectsOfTypeAll<T>() where T : Object =>
-            Engine.SceneRoots().SelectMany(r => r.GetComponentsInChildren<Component>(true)).OfType<T>().Cast<Object>().ToArray();
+        public static Object[] FindObjectsOfTypeAll<T>() where T : Object => Engine.live.Where(c => c && c.gameObject.inScene).OfType<T>().Cast<Object>().ToArray();
     }
 
     /// <summary>The game loop: runs scene objects' lifecycle, physics and coroutines, 50 steps a second.</summary>
     public static class Engine
     {
-        private static readonly List<Component> live = new List<Component>();
+        internal static readonly List<Component> live = new List<Component>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<(Object obj, float at)> pending = new List<(Object, float)>();
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();

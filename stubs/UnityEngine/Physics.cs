@@ -141,11 +141,13 @@ namespace UnityEngine
             }
             foreach (var c in Colliders(layerMask & ~(1 << groundLayer)))
             {
-                // March along the ray; a collider counts where the ray passes within it.
-                for (float d = 0; d <= Mathf.Min(maxDistance, best); d += 0.1f)
+                // March along the ray by the distance to the (convex) collider; it counts where the ray reaches it.
+                for (float d = 0; d <= Mathf.Min(maxDistance, best);)
                 {
                     var p = origin + direction * d;
-                    if ((c.ClosestPoint(p) - p).sqrMagnitude < 1e-4f) { best = d; hit = new RaycastHit { point = p, normal = -direction, distance = d, collider = c }; break; }
+                    float gap = (c.ClosestPoint(p) - p).magnitude;
+                    if (gap < 0.01f) { best = d; hit = new RaycastHit { point = p, normal = -direction, distance = d, collider = c }; break; }
+                    d += gap;
                 }
             }
             return !float.IsPositiveInfinity(best);
