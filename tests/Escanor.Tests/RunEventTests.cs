@@ -20,6 +20,7 @@ namespace Escanor.Tests
             Assert.Equal("TheOneBody", host.player.name);
             Assert.Equal(750f, host.player.maxHealth);
             Assert.Equal(84f, host.player.damage);
+            Assert.Equal("THEONE_M2", host.player.skillLocator.secondary.skillNameToken);
             Assert.Equal("", Bar(host));
             host.Play("wait:61");
             Assert.Equal("EscanorBody", host.player.name);
