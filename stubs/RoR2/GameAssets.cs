@@ -217,7 +217,7 @@ namespace RoR2
             var body = g.AddComponent<CharacterBody>();
             body.baseNameToken = "LEMURIAN_BODY_NAME";
             body.baseMaxHealth = 80; body.levelMaxHealth = 24; body.baseDamage = 11; body.levelDamage = 2.2f; body.baseArmor = 20; body.baseMoveSpeed = 7; body.baseAttackSpeed = 1;
-            body.radius = 0.8f;
+            body.radius = 1f;
             g.AddComponent<TeamComponent>();
             g.AddComponent<HealthComponent>();
             Machine(g, "Body", typeof(GenericCharacterMain), typeof(GenericCharacterMain));
