@@ -29,7 +29,7 @@ namespace Escanor
 
         protected bool Rng(float chance)
         {
-            return RoR2Application.rng.RangeInt(0, 100) <= chance;
+            return RoR2Application.rng.RangeInt(0, 100) < chance;
         }
 
         protected void LockSkills()

@@ -175,7 +175,7 @@ namespace Escanor
 
                                 var amount = 10;
 
-                                DotController.InflictDot(component.gameObject, gameObject, DotController.DotIndex.Burn, amount, 500 / totalCount / 5, uint.MaxValue);
+                                DotController.InflictDot(component.gameObject, gameObject, DotController.DotIndex.Burn, amount, 500f / totalCount / 5, uint.MaxValue);
                             }
                         }
                     }

@@ -31,7 +31,7 @@ namespace Escanor
                 var mult = curve.Evaluate(fixedAge / duration);
 
                 baseTransform.localScale = Vector3.Lerp(baseTransform.localScale, Vector3.one, mult);
-                modelTransform.localScale = Vector3.Lerp(baseTransform.localScale, Vector3.one, mult);
+                modelTransform.localScale = Vector3.Lerp(modelTransform.localScale, Vector3.one, mult);
             }
 
             if (fixedAge >= duration - 0.5f && isAuthority)

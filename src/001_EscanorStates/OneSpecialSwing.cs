@@ -78,7 +78,7 @@ namespace Escanor
 
             characterBody.isSprinting = false;
 
-            if (stopwatch >= swingDelay && stopwatch <= maxSwingTime / attackSpeedStat)
+            if (stopwatch >= swingDelay / attackSpeedStat && stopwatch <= maxSwingTime / attackSpeedStat)
             {
                 if (!playFX)
                 {

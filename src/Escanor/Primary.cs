@@ -140,7 +140,7 @@ namespace Escanor
       if ((double)this.animator.GetFloat("Swing.active") > 0.0 && !this.hasSwung)
       {
         Util.PlayAttackSpeedSound(attackSoundString, base.gameObject, attackSpeedStat);
-        if (RoR2.RoR2Application.rng.RangeInt(0, 100) <= 40)
+        if (RoR2.RoR2Application.rng.RangeInt(0, 100) < 40)
         {
           AkSoundEngine.PostEvent(Sounds.Play_Escanor_VO_EscanorGrunts, base.gameObject);
         }

@@ -399,6 +399,7 @@ namespace Escanor
       {
         this.aimRequest.Dispose();
       }
+      characterBody.bodyFlags &= ~RoR2.CharacterBody.BodyFlags.IgnoreFallDamage;
     }
     public override InterruptPriority GetMinimumInterruptPriority()
     {
@@ -415,6 +416,7 @@ namespace Escanor
       animator.SetBool("skip", true);
       animator.SetTrigger("trigger");
       AkSoundEngine.PostEvent(Sounds.Play_Escanor_ElegantBlow_Slam, base.gameObject);
+      characterBody.bodyFlags |= RoR2.CharacterBody.BodyFlags.IgnoreFallDamage;
       float radius = 12f;
       EffectData effectData = new EffectData
       {

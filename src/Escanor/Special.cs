@@ -49,7 +49,7 @@ namespace Escanor
             {
                 float curveValue = curve.Evaluate((fixedAge - startup) / (duration - startup));
                 baseTransform.localScale = Vector3.Lerp(baseTransform.localScale, Vector3.one * targetScale, curveValue);
-                modelTransform.localScale = Vector3.Lerp(baseTransform.localScale, Vector3.one * targetScale, curveValue);
+                modelTransform.localScale = Vector3.Lerp(modelTransform.localScale, Vector3.one * targetScale, curveValue);
 
             }
             if (fixedAge >= duration - 0.7f && isAuthority)

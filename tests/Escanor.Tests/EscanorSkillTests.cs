@@ -49,6 +49,12 @@ namespace Escanor.Tests
             Assert.Equal(new[] { 200f }, log.Direct(host.monsters[1]));
             Assert.Equal(1f, host.player.modelLocator.modelTransform.localScale.x, 2);
             Assert.False(host.player.HasBuff(Prefabs.armor));
+            host = Game.Play("run", "enemy@2,4,30");
+            host.player.baseAttackSpeed = 3f;
+            host.player.RecalculateStats();
+            host.Play("spec");
+            host.Play("wait:4.5");
+            Assert.Equal(new[] { 600f }, log.Direct(host.monsters[0]));
         }
 
         [Fact]
@@ -123,6 +129,11 @@ namespace Escanor.Tests
             Assert.Equal(5f, monster.moveSpeed, 3);
             host.Play("util");
             Assert.Equal(0, host.player.skillLocator.utility.stock);
+            host.Play("wait:7");
+            int posted = AkSoundEngine.posted.Count;
+            host.Play("util");
+            Assert.Equal("UtilityAlt", host.player.State("Slide"));
+            Assert.DoesNotContain(AkSoundEngine.posted.Skip(posted), s => s.target == host.player.gameObject && Equals(s.eventId, Sounds.Play_Escanor_ChargeAndFire_Release));
         }
 
         [Fact]

@@ -62,7 +62,7 @@ namespace Escanor.Tests
             Assert.Equal(750f, host.player.healthComponent.health);
             Assert.True(axe.activeSelf);
             foreach (var monster in host.monsters)
-                Assert.Equal(500 / 3 / 5, monster.GetComponent<DotController>().dotStackList.Single().damageMultiplier);
+                Assert.Equal(500f / 3 / 5, monster.GetComponent<DotController>().dotStackList.Single().damageMultiplier);
             host.Play("wait:1.5");
             host.Play("spec");
             host.Play("wait:0.04");

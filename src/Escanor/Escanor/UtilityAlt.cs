@@ -14,7 +14,7 @@ namespace Escanor
             base.OnEnter();
             if (eventBehaviour)
             {
-                if (!eventBehaviour.fireSphere)
+                if (eventBehaviour.fireSphere)
                 {
                     eventBehaviour.fireSphere = false;
                     eventBehaviour.sphereScale = false;

@@ -52,13 +52,13 @@ namespace Escanor
 
             public override BodyIndex LookUpRequiredBodyIndex()
             {
-                return FindBodyIndex("TheOneBody") | FindBodyIndex("EscanorBody");
+                return FindBodyIndex("EscanorBody");
             }
 
             public override void OnInstall()
             {
                 base.OnInstall();
-                base.requiredBodyIndex = FindBodyIndex("TheOneBody") | FindBodyIndex("EscanorBody");
+                base.requiredBodyIndex = FindBodyIndex("EscanorBody");
                 base.localUser.onBodyChanged += BodyChangedForBodyRequirement;
             }
 

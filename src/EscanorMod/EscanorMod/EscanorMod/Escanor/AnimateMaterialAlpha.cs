@@ -14,7 +14,7 @@ namespace Escanor
         {
             mat = GetComponent<Projector>().material;
 
-            curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1), new Keyframe(0, 0));
+            curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0));
             curve.preWrapMode = WrapMode.Once;
             curve.postWrapMode = WrapMode.Once;
         }

@@ -31,12 +31,18 @@ namespace Escanor
         private void OnEnable()
         {
             On.RoR2.UI.HUD.Update += HUD_Update;
-            Stage.onStageStartGlobal += (stage) => { powerupBar = null; };
+            Stage.onStageStartGlobal += Stage_onStageStartGlobal;
         }
 
         private void OnDisable()
         {
             On.RoR2.UI.HUD.Update -= HUD_Update;
+            Stage.onStageStartGlobal -= Stage_onStageStartGlobal;
+        }
+
+        private void Stage_onStageStartGlobal(Stage stage)
+        {
+            powerupBar = null;
         }
 
         private void HUD_Update(On.RoR2.UI.HUD.orig_Update orig, RoR2.UI.HUD self)
