@@ -24,8 +24,8 @@ namespace Escanor
         public override void OnEnter()
         {
             base.OnEnter();
-            hopVelocity = Merc.Assaulter.smallHopVelocity;
-            hitPauseDuration = Merc.GroundLight.hitPauseDuration;
+            hopVelocity = EntityStates.Merc.Assaulter.smallHopVelocity;
+            hitPauseDuration = EntityStates.Merc.GroundLight.hitPauseDuration;
             hitEffectPrefab = Prefabs.axeHitEffect;
         }
 

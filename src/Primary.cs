@@ -115,19 +115,19 @@ namespace Escanor
 
       if (base.isAuthority)
       {
-        bool flag = base.FireMeleeOverlap(overlapAttack, this.animator, "Swing.active", Merc.GroundLight.forceMagnitude);
+        bool flag = base.FireMeleeOverlap(overlapAttack, this.animator, "Swing.active", EntityStates.Merc.GroundLight.forceMagnitude);
         this.hasHit |= flag;
         if (flag)
         {
           if (hop && !isGrounded)
           {
-            SmallHop(characterMotor, Merc.Assaulter.smallHopVelocity / attackSpeedStat);
+            SmallHop(characterMotor, EntityStates.Merc.Assaulter.smallHopVelocity / attackSpeedStat);
             hop = false;
           }
           if (!this.isInHitPause)
           {
             this.hitStopCachedState = base.CreateHitStopCachedState(base.characterMotor, this.animator, "M1");
-            this.hitPauseTimer = Merc.GroundLight.hitPauseDuration / attackSpeedStat;
+            this.hitPauseTimer = EntityStates.Merc.GroundLight.hitPauseDuration / attackSpeedStat;
             this.isInHitPause = true;
           }
         }
@@ -147,7 +147,7 @@ namespace Escanor
         HealthComponent healthComponent = base.characterBody.healthComponent;
         CharacterDirection component = base.characterBody.GetComponent<CharacterDirection>();
         if ((bool)(UnityEngine.Object)healthComponent && NetworkServer.active)
-          healthComponent.TakeDamageForce(Merc.GroundLight.selfForceMagnitude / attackSpeedStat * component.forward, true, false);
+          healthComponent.TakeDamageForce(EntityStates.Merc.GroundLight.selfForceMagnitude / attackSpeedStat * component.forward, true, false);
         this.hasSwung = true;
       }
       if (!this.isInHitPause)

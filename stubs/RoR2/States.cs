@@ -184,8 +184,8 @@ namespace EntityStates
     }
 }
 
-// The game's Merc states, where the mod's sources look them up.
-namespace Merc
+// The game's Merc states, whose constants the mod's melee states borrow.
+namespace EntityStates.Merc
 {
     public class GroundLight : EntityStates.BaseState { public static float forceMagnitude = 16f, hitPauseDuration = 0.1f, selfForceMagnitude = 600f; }
     public class Assaulter : EntityStates.BaseState { public static float smallHopVelocity = 5.5f; }
