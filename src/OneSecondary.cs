@@ -85,12 +85,12 @@ namespace Escanor
 
 					for (var i = 0; i < cols.Length; i++)
 					{
-						var component = cols[i].GetComponent<HurtBox>();
+						var hurtBox = cols[i].GetComponent<HurtBox>();
 
 
-						if (component && component.healthComponent != healthComponent && component.healthComponent.alive && component.healthComponent.body && component.healthComponent.body.teamComponent && TeamMask.GetEnemyTeams(teamComponent.teamIndex).HasTeam(component.healthComponent.body.teamComponent.teamIndex) && !hitlist.Contains(component.healthComponent))
+						if (hurtBox && hurtBox.healthComponent != healthComponent && hurtBox.healthComponent.alive && hurtBox.healthComponent.body && hurtBox.healthComponent.body.teamComponent && TeamMask.GetEnemyTeams(teamComponent.teamIndex).HasTeam(hurtBox.healthComponent.body.teamComponent.teamIndex) && !hitlist.Contains(hurtBox.healthComponent))
 						{
-							hitlist.Add(component.healthComponent);
+							hitlist.Add(hurtBox.healthComponent);
 						}
 					}
 

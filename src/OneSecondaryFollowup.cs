@@ -43,7 +43,7 @@ namespace Escanor
 			if (isAuthority)
 			{
 
-				FireProjectileInfo value = new FireProjectileInfo
+				FireProjectileInfo projectileInfo = new FireProjectileInfo
 				{
 					crit = RollCrit(),
 					damage = characterBody.damage * 7.5f,
@@ -66,7 +66,7 @@ namespace Escanor
 
 					target = null
 				};
-				ProjectileManager.instance.FireProjectile(value);
+				ProjectileManager.instance.FireProjectile(projectileInfo);
 
 			}
 		}

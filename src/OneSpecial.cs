@@ -84,11 +84,11 @@ namespace Escanor
                     rigid.AddForce(-characterDirection.forward * oneBehaviour.forceSpeed + Vector3.up * oneBehaviour.forceSpeed / 1.65f);
 
 
-                    var returnBehave = newAxe.AddComponent<AxeReturnBehaviour>();
-                    returnBehave.behaviour = eventBehaviour;
-                    returnBehave.axe = axe;
-                    returnBehave.targetTransform = handTransform;
-                    returnBehave.body = characterBody;
+                    var axeReturn = newAxe.AddComponent<AxeReturnBehaviour>();
+                    axeReturn.behaviour = eventBehaviour;
+                    axeReturn.axe = axe;
+                    axeReturn.targetTransform = handTransform;
+                    axeReturn.body = characterBody;
 
                     axe.SetActive(false);
 
@@ -101,7 +101,7 @@ namespace Escanor
                 {
                     newAxe.transform.position = Vector3.Lerp(newAxe.transform.position, handTransform.position, oneBehaviour.returnSpeed * Time.fixedDeltaTime);
 
-                    var dist = Vector3.Distance(newAxe.transform.position, handTransform.transform.position);
+                    var dist = Vector3.Distance(newAxe.transform.position, handTransform.position);
 
                     if (dist <= 5f)
                     {
@@ -132,9 +132,9 @@ namespace Escanor
 
                     var pp = new GameObject("PP") { layer = 20 };
                     PostProcessVolume volume = pp.AddComponent<PostProcessVolume>();
-                    PostProcessProfile material = Prefabs.Load<PostProcessProfile>("RoR2/DLC1/VoidRaidCrab/ppLocalVoidRaidBossJointBreak.asset");
-                    volume.profile = material;
-                    volume.sharedProfile = material;
+                    PostProcessProfile profile = Prefabs.Load<PostProcessProfile>("RoR2/DLC1/VoidRaidCrab/ppLocalVoidRaidBossJointBreak.asset");
+                    volume.profile = profile;
+                    volume.sharedProfile = profile;
                     volume.isGlobal = true;
                     pp.AddComponent<PPReduction>().duration = 12;
                     Object.Destroy(pp, 12);
@@ -167,27 +167,27 @@ namespace Escanor
                     {
                         for (int j = 0; j < list[i].Count; j++)
                         {
-                            TeamComponent component = list[i][j];
+                            TeamComponent teamMember = list[i][j];
 
 
-                            if (component && NetworkServer.active)
+                            if (teamMember && NetworkServer.active)
                             {
 
-                                var amount = 10;
+                                var burnDuration = 10;
 
-                                DotController.InflictDot(component.gameObject, gameObject, DotController.DotIndex.Burn, amount, 500f / totalCount / 5, uint.MaxValue);
+                                DotController.InflictDot(teamMember.gameObject, gameObject, DotController.DotIndex.Burn, burnDuration, 500f / totalCount / 5, uint.MaxValue);
                             }
                         }
                     }
 
-                    var nodeGrpah = SceneInfo.instance.GetNodeGraph(MapNodeGroup.GraphType.Ground);
+                    var nodeGraph = SceneInfo.instance.GetNodeGraph(MapNodeGroup.GraphType.Ground);
 
-                    for (int i = 0; i < nodeGrpah.nodes.Length; i++)
+                    for (int i = 0; i < nodeGraph.nodes.Length; i++)
                     {
 
                         if (i % 8 == 0)
                         {
-                            EffectManager.SimpleEffect(Prefabs.scorchEffect, nodeGrpah.nodes[i].position, Quaternion.Euler(-90, 0, 0), false);
+                            EffectManager.SimpleEffect(Prefabs.scorchEffect, nodeGraph.nodes[i].position, Quaternion.Euler(-90, 0, 0), false);
                         }
                     }
                 }

@@ -26,7 +26,7 @@ namespace Escanor
 
         Vector3 pos;
 
-        private bool tp;
+        private bool teleported;
 
         public override void OnEnter()
         {
@@ -67,10 +67,10 @@ namespace Escanor
                 pos = target.transform.position;
             }
 
-            if (fixedAge >= animDuration && !tp)
+            if (fixedAge >= animDuration && !teleported)
             {
                 animator.SetTrigger("trigger");
-                tp = true;
+                teleported = true;
 
                 if (isAuthority)
                 {
@@ -123,11 +123,11 @@ namespace Escanor
             search.RefreshCandidates();
 
 
-            foreach (HurtBox i in search.GetResults())
+            foreach (HurtBox hurtBox in search.GetResults())
             {
-                if (i && i.healthComponent && i.healthComponent.body)
+                if (hurtBox && hurtBox.healthComponent && hurtBox.healthComponent.body)
                 {
-                    EffectManager.SimpleEffect(hitEffect, i.transform.position, Quaternion.identity, false);
+                    EffectManager.SimpleEffect(hitEffect, hurtBox.transform.position, Quaternion.identity, false);
 
                     if (NetworkServer.active)
                     {
@@ -139,13 +139,13 @@ namespace Escanor
                         damageInfo.crit = base.RollCrit();
                         damageInfo.procChainMask = default(ProcChainMask);
                         damageInfo.procCoefficient = 1f;
-                        damageInfo.position = i.transform.position;
+                        damageInfo.position = hurtBox.transform.position;
                         damageInfo.damageColorIndex = DamageColorIndex.Default;
                         damageInfo.damageType = DamageType.Generic;
                         DamageAPI.AddModdedDamageType(damageInfo, Prefabs.fire);
-                        i.healthComponent.TakeDamage(damageInfo);
-                        GlobalEventManager.instance.OnHitEnemy(damageInfo, i.healthComponent.gameObject);
-                        GlobalEventManager.instance.OnHitAll(damageInfo, i.healthComponent.gameObject);
+                        hurtBox.healthComponent.TakeDamage(damageInfo);
+                        GlobalEventManager.instance.OnHitEnemy(damageInfo, hurtBox.healthComponent.gameObject);
+                        GlobalEventManager.instance.OnHitAll(damageInfo, hurtBox.healthComponent.gameObject);
                     }
                 }
             }

@@ -115,9 +115,9 @@ namespace Escanor
 
       if (base.isAuthority)
       {
-        bool flag = base.FireMeleeOverlap(overlapAttack, this.animator, "Swing.active", EntityStates.Merc.GroundLight.forceMagnitude);
-        this.hasHit |= flag;
-        if (flag)
+        bool hit = base.FireMeleeOverlap(overlapAttack, this.animator, "Swing.active", EntityStates.Merc.GroundLight.forceMagnitude);
+        this.hasHit |= hit;
+        if (hit)
         {
           if (hop && !isGrounded)
           {
@@ -131,13 +131,13 @@ namespace Escanor
             this.isInHitPause = true;
           }
         }
-        if ((double)this.hitPauseTimer <= 0.0 && this.isInHitPause)
+        if (this.hitPauseTimer <= 0f && this.isInHitPause)
         {
           base.ConsumeHitStopCachedState(this.hitStopCachedState, base.characterMotor, this.animator);
           this.isInHitPause = false;
         }
       }
-      if ((double)this.animator.GetFloat("Swing.active") > 0.0 && !this.hasSwung)
+      if (this.animator.GetFloat("Swing.active") > 0f && !this.hasSwung)
       {
         Util.PlayAttackSpeedSound(attackSoundString, base.gameObject, attackSpeedStat);
         if (RoR2.RoR2Application.rng.RangeInt(0, 100) < 40)
@@ -145,9 +145,9 @@ namespace Escanor
           AkSoundEngine.PostEvent(Sounds.Play_Escanor_VO_EscanorGrunts, base.gameObject);
         }
         HealthComponent healthComponent = base.characterBody.healthComponent;
-        CharacterDirection component = base.characterBody.GetComponent<CharacterDirection>();
-        if ((bool)(UnityEngine.Object)healthComponent && NetworkServer.active)
-          healthComponent.TakeDamageForce(EntityStates.Merc.GroundLight.selfForceMagnitude / attackSpeedStat * component.forward, true, false);
+        CharacterDirection direction = base.characterBody.GetComponent<CharacterDirection>();
+        if (healthComponent && NetworkServer.active)
+          healthComponent.TakeDamageForce(EntityStates.Merc.GroundLight.selfForceMagnitude / attackSpeedStat * direction.forward, true, false);
         this.hasSwung = true;
       }
       if (!this.isInHitPause)
@@ -168,7 +168,7 @@ namespace Escanor
           escanorAttack.punch = punch;
           outer.SetNextState(escanorAttack);
         }
-        else if (this.stopwatch >= (double)this.attackDuration)
+        else if (this.stopwatch >= this.attackDuration)
         {
           outer.SetNextStateToMain();
         }

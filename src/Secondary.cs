@@ -35,7 +35,7 @@ namespace Escanor
       ZoomOut();
       if (characterDirection)
       {
-        Vector2 v = (Vector2)Util.Vector3XZToVector2XY(GetAimRay().direction);
+        Vector2 v = Util.Vector3XZToVector2XY(GetAimRay().direction);
         if (v != Vector2.zero)
         {
           v.Normalize();
@@ -61,15 +61,15 @@ namespace Escanor
           AkSoundEngine.PostEvent(Sounds.Play_Escanor_VO_BlazingSun, base.gameObject);
         }
 
-        Collider[] a = Physics.OverlapSphere(transform.position, characterBody.radius + 4, LayerIndex.entityPrecise.mask);
-        for (int i = 0; i < a.Length; i++)
+        Collider[] colliders = Physics.OverlapSphere(transform.position, characterBody.radius + 4, LayerIndex.entityPrecise.mask);
+        for (int i = 0; i < colliders.Length; i++)
         {
-          HurtBox component = a[i].GetComponent<HurtBox>();
-          if (component && component.healthComponent != healthComponent && component.healthComponent.alive && component.healthComponent.body && component.healthComponent.body.teamComponent && TeamMask.GetEnemyTeams(teamComponent.teamIndex).HasTeam(component.healthComponent.body.teamComponent.teamIndex) && !hitlist.Contains(component.healthComponent))
+          HurtBox hurtBox = colliders[i].GetComponent<HurtBox>();
+          if (hurtBox && hurtBox.healthComponent != healthComponent && hurtBox.healthComponent.alive && hurtBox.healthComponent.body && hurtBox.healthComponent.body.teamComponent && TeamMask.GetEnemyTeams(teamComponent.teamIndex).HasTeam(hurtBox.healthComponent.body.teamComponent.teamIndex) && !hitlist.Contains(hurtBox.healthComponent))
           {
-            hitlist.Add(component.healthComponent);
-            EffectManager.SimpleEffect(Prefabs.Load<GameObject>("RoR2/Base/Common/VFX/OmniImpactVFXSlash.prefab"), component.transform.position, Quaternion.identity, false);
-            AkSoundEngine.PostEvent(Sounds.Play_Escanor_Punch_Hit, component.healthComponent.gameObject);
+            hitlist.Add(hurtBox.healthComponent);
+            EffectManager.SimpleEffect(Prefabs.Load<GameObject>("RoR2/Base/Common/VFX/OmniImpactVFXSlash.prefab"), hurtBox.transform.position, Quaternion.identity, false);
+            AkSoundEngine.PostEvent(Sounds.Play_Escanor_Punch_Hit, hurtBox.healthComponent.gameObject);
           }
         }
 
@@ -140,17 +140,17 @@ namespace Escanor
 					spawnEffect = false;
           AkSoundEngine.PostEvent(Sounds.Play_Escanor_BlazingSun_Hit, base.gameObject);
           Vector3 v = new Vector3(transform.position.x, transform.position.y - 2, transform.position.z);
-          GameObject gameObject = UnityEngine.Object.Instantiate(Prefabs.Load<GameObject>("RoR2/Base/Lemurian/FlamebreathEffect.prefab"), v + characterDirection.moveVector * 5, Quaternion.identity);
-          gameObject.transform.rotation = Quaternion.Euler(-90f, 0f, 0f);
-          gameObject.transform.localScale = new Vector3(2f, 2f, 3f);
-          gameObject.GetComponent<ScaleParticleSystemDuration>().newDuration = duration;
-          ParticleSystem[] componentsInChildren = gameObject.GetComponentsInChildren<ParticleSystem>();
-          for (int i = 0; i < componentsInChildren.Length; i++)
+          GameObject flameEffect = UnityEngine.Object.Instantiate(Prefabs.Load<GameObject>("RoR2/Base/Lemurian/FlamebreathEffect.prefab"), v + characterDirection.moveVector * 5, Quaternion.identity);
+          flameEffect.transform.rotation = Quaternion.Euler(-90f, 0f, 0f);
+          flameEffect.transform.localScale = new Vector3(2f, 2f, 3f);
+          flameEffect.GetComponent<ScaleParticleSystemDuration>().newDuration = duration;
+          ParticleSystem[] particleSystems = flameEffect.GetComponentsInChildren<ParticleSystem>();
+          for (int i = 0; i < particleSystems.Length; i++)
           {
-            ParticleSystem.MainModule main = componentsInChildren[i].main;
+            ParticleSystem.MainModule main = particleSystems[i].main;
             main.scalingMode = ParticleSystemScalingMode.Hierarchy;
           }
-          UnityEngine.Object.Destroy(gameObject, duration);
+          UnityEngine.Object.Destroy(flameEffect, duration);
         }
         if (isAuthority)
         {
@@ -326,7 +326,7 @@ namespace Escanor
 
         if (characterDirection)
         {
-          Vector2 v = (Vector2)Util.Vector3XZToVector2XY(targetDirection);
+          Vector2 v = Util.Vector3XZToVector2XY(targetDirection);
           if (v != Vector2.zero)
           {
             v.Normalize();

@@ -95,11 +95,11 @@ namespace Escanor
 
                     if (attack.Fire(hitlist))
                     {
-                        foreach (HurtBox i in hitlist)
+                        foreach (HurtBox hurtBox in hitlist)
                         {
-                            if (i && i.healthComponent && i.healthComponent.body && NetworkServer.active)
+                            if (hurtBox && hurtBox.healthComponent && hurtBox.healthComponent.body && NetworkServer.active)
                             {
-                                i.healthComponent.body.AddTimedBuff(Prefabs.goHit, 0.1f);
+                                hurtBox.healthComponent.body.AddTimedBuff(Prefabs.goHit, 0.1f);
                             }
                         }
                     }

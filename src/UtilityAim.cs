@@ -56,8 +56,8 @@ namespace Escanor
 			if (areaIndicator)
 			{
 				float maxDistance = 1000f;
-				float num2 = 0f;
-				if (Physics.Raycast(CameraRigController.ModifyAimRayIfApplicable(aimRay, base.gameObject, out num2), out RaycastHit raycastHit, maxDistance + num2, LayerIndex.world.mask | LayerIndex.entityPrecise.mask))
+				float rayRadius = 0f;
+				if (Physics.Raycast(CameraRigController.ModifyAimRayIfApplicable(aimRay, base.gameObject, out rayRadius), out RaycastHit raycastHit, maxDistance + rayRadius, LayerIndex.world.mask | LayerIndex.entityPrecise.mask))
 				{
 					areaIndicator.transform.position = raycastHit.point;
 				}

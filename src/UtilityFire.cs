@@ -49,7 +49,7 @@ namespace Escanor
 					Ray aimRay = GetAimRay();
 
 
-					FireProjectileInfo value = new FireProjectileInfo
+					FireProjectileInfo projectileInfo = new FireProjectileInfo
 					{
 						crit = RollCrit(),
 						damage = characterBody.damage * 2,
@@ -74,7 +74,7 @@ namespace Escanor
 
 						target = null
 					};
-					ProjectileManager.instance.FireProjectile(value);
+					ProjectileManager.instance.FireProjectile(projectileInfo);
 
 				}
 			}
