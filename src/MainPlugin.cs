@@ -30,7 +30,7 @@ namespace Escanor
     [BepInDependency("com.bepis.r2api.content_management", BepInDependency.DependencyFlags.HardDependency)]
     [BepInDependency("com.bepis.r2api.networking", BepInDependency.DependencyFlags.HardDependency)]
     [BepInDependency("com.bepis.r2api.damagetype", BepInDependency.DependencyFlags.HardDependency)]
-    [BepInPlugin(MODUID, MODNAME, "1.0.0")]
+    [BepInPlugin(MODUID, MODNAME, VERSION)]
     [BepInDependency("com.bepis.r2api.prefab", BepInDependency.DependencyFlags.HardDependency)]
     [BepInDependency("com.bepis.r2api.recalculatestats", BepInDependency.DependencyFlags.HardDependency)]
     [BepInDependency("com.bepis.r2api.sound", BepInDependency.DependencyFlags.HardDependency)]
@@ -84,9 +84,9 @@ namespace Escanor
         internal static GameObject CreatePrefab(string modelName, string bodyName, string nameKey)
         {
             // Clone the base body of the commando
-            GameObject newPrefab = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Commando/CommandoBody.prefab").WaitForCompletion();
+            GameObject commandoPrefab = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Commando/CommandoBody.prefab").WaitForCompletion();
 
-            var body = PrefabAPI.InstantiateClone(newPrefab, modelName + "Body", true);
+            var body = PrefabAPI.InstantiateClone(commandoPrefab, modelName + "Body", true);
             body.AddComponent<EscanorBehaviour>();
             body.GetComponent<NetworkIdentity>().localPlayerAuthority = true;
 
@@ -116,7 +116,7 @@ namespace Escanor
             var modelTransform = model.transform;
             modelTransform.parent = modelBase.transform;
             modelTransform.localPosition = Vector3.zero;
-            modelTransform.localScale = new Vector3(1f, 1f, 1f);
+            modelTransform.localScale = Vector3.one;
             modelTransform.localRotation = Quaternion.identity;
 
             CharacterDirection characterDirection = body.GetComponent<CharacterDirection>();
@@ -230,16 +230,15 @@ namespace Escanor
             characterModel.temporaryOverlays = new List<TemporaryOverlay>();
             characterModel.SetFieldValue("mainSkinnedMeshRenderer", model.GetComponentsInChildren<SkinnedMeshRenderer>()[0]);
 
-            GameObject gameObject = modelTransform.gameObject;
-            var skinController = gameObject.AddComponent<ModelSkinController>();
+            var skinController = model.AddComponent<ModelSkinController>();
 
             LanguageAPI.Add(nameKey + "BODY_DEFAULT_SKIN_NAME", "Default");
             LanguageAPI.Add(nameKey + "BODY_HOLY_SKIN_NAME", "Holy Knight");
 
             skinController.skins = new SkinDef[]
             {
-                LoadoutAPI.CreateNewSkinDef(Utils.CreateNewSkinDefInfo(gameObject, nameKey + "BODY_DEFAULT_SKIN_NAME", rendererInfoArray, false, nameKey == BIGSURVIVORNAMEKEY, null)),
-                LoadoutAPI.CreateNewSkinDef(Utils.CreateNewSkinDefInfo(gameObject, nameKey + "BODY_HOLY_SKIN_NAME", rendererInfoArray, true, nameKey == BIGSURVIVORNAMEKEY, Achievements.masteryUnlock))
+                LoadoutAPI.CreateNewSkinDef(Utils.CreateNewSkinDefInfo(model, nameKey + "BODY_DEFAULT_SKIN_NAME", rendererInfoArray, false, nameKey == BIGSURVIVORNAMEKEY, null)),
+                LoadoutAPI.CreateNewSkinDef(Utils.CreateNewSkinDefInfo(model, nameKey + "BODY_HOLY_SKIN_NAME", rendererInfoArray, true, nameKey == BIGSURVIVORNAMEKEY, Achievements.masteryUnlock))
             };
 
             var healthComponent = body.GetComponent<HealthComponent>();
@@ -348,8 +347,7 @@ namespace Escanor
             Utils.CreateHitbox("Fire", modelTransform, new Vector3(8f, 12f, 12f)).transform.localPosition = new Vector3(0f, 5f, 5f);
 
             Utils.CreateHitbox("Heavy", modelTransform, new Vector3(1.5f, 6f, 7f)).transform.localPosition = new Vector3(0f, 1f, 1.5f);
-            HitBoxGroup heavyHitboxes = null;
-            Utils.CreateHitbox("HeavySides", modelTransform, new Vector3(2.5f, 6f, 7f), out heavyHitboxes).transform.localPosition = new Vector3(-2f, 1, 1.5f);
+            Utils.CreateHitbox("HeavySides", modelTransform, new Vector3(2.5f, 6f, 7f), out HitBoxGroup heavyHitboxes).transform.localPosition = new Vector3(-2f, 1, 1.5f);
             Utils.CreateHitbox(modelTransform, new Vector3(2.5f, 6f, 7f), heavyHitboxes).transform.localPosition = new Vector3(2f, 1f, 1.5f);
 
             GameObject masterObject = PrefabAPI.InstantiateClone(Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Merc/MercMonsterMaster.prefab").WaitForCompletion(), modelName + "Master", true);//AI is from Merc
@@ -410,13 +408,13 @@ namespace Escanor
             characterBody.portraitIcon = Assets.MainAssetBundle.LoadAsset<Sprite>("bigPortrait").texture;
 
             //scale
-            characterBody.aimOriginTransform.parent.transform.localScale = Vector3.one * 1.25f;
+            characterBody.aimOriginTransform.parent.localScale = Vector3.one * 1.25f;
             characterBody.aimOriginTransform.localPosition = new Vector3(0f, 2.7f, 0f);
 
             characterBody.GetComponent<SetStateOnHurt>().canBeFrozen = false;
 
-            var StateMachine = characterBody.GetComponent<EntityStateMachine>();
-            StateMachine.initialStateType = new SerializableEntityStateType(typeof(FastSpawnState));
+            var stateMachine = characterBody.GetComponent<EntityStateMachine>();
+            stateMachine.initialStateType = new SerializableEntityStateType(typeof(FastSpawnState));
 
             var healthComponent = characterPowerupPrefab.GetComponent<HealthComponent>();
             healthComponent.health = characterBody.baseMaxHealth;
@@ -555,14 +553,14 @@ namespace Escanor
             
 
             skillLocator.secondary.SetFieldValue("_skillFamily", newFamily);
-            var primaryFamily = skillLocator.secondary.skillFamily;
+            var secondaryFamily = skillLocator.secondary.skillFamily;
 
-            primaryFamily.variants[0] = new SkillFamily.Variant
+            secondaryFamily.variants[0] = new SkillFamily.Variant
             {
                 skillDef = skillDef,
                 viewableNode = new ViewablesCatalog.Node(skillDef.skillNameToken, false, null)
             };
-            AddSkillFamily(primaryFamily);
+            AddSkillFamily(secondaryFamily);
 
         }
         private void OneUtilitySetup()
@@ -602,14 +600,14 @@ namespace Escanor
 
 
             skillLocator.utility.SetFieldValue("_skillFamily", newFamily);
-            var primaryFamily = skillLocator.utility.skillFamily;
+            var utilityFamily = skillLocator.utility.skillFamily;
 
-            primaryFamily.variants[0] = new SkillFamily.Variant
+            utilityFamily.variants[0] = new SkillFamily.Variant
             {
                 skillDef = skillDef,
                 viewableNode = new ViewablesCatalog.Node(skillDef.skillNameToken, false, null)
             };
-            AddSkillFamily(primaryFamily);
+            AddSkillFamily(utilityFamily);
 
         }
         private void OneSpecialSetup()
@@ -650,14 +648,14 @@ namespace Escanor
 
 
             skillLocator.special.SetFieldValue("_skillFamily", newFamily);
-            var primaryFamily = skillLocator.special.skillFamily;
+            var specialFamily = skillLocator.special.skillFamily;
 
-            primaryFamily.variants[0] = new SkillFamily.Variant
+            specialFamily.variants[0] = new SkillFamily.Variant
             {
                 skillDef = skillDef,
                 viewableNode = new ViewablesCatalog.Node(skillDef.skillNameToken, false, null)
             };
-            AddSkillFamily(primaryFamily);
+            AddSkillFamily(specialFamily);
         }
         #endregion
 
@@ -778,14 +776,14 @@ namespace Escanor
             
 
             skillLocator.secondary.SetFieldValue("_skillFamily", newFamily);
-            var primaryFamily = skillLocator.secondary.skillFamily;
+            var secondaryFamily = skillLocator.secondary.skillFamily;
 
-            primaryFamily.variants[0] = new SkillFamily.Variant
+            secondaryFamily.variants[0] = new SkillFamily.Variant
             {
                 skillDef = skillDef,
                 viewableNode = new ViewablesCatalog.Node(skillDef.skillNameToken, false, null)
             };
-            AddSkillFamily(primaryFamily);
+            AddSkillFamily(secondaryFamily);
 
             LanguageAPI.Add("ESCANOR_M2Alt", "Elegant Blow");
             LanguageAPI.Add("ESCANOR_M2Alt_DESCRIPTION", "Launch into an Arc, landing with great force and dealing <style=cIsDamage>750% damage</style>. Gain <style=cIsDamage>Power Buff</style> for <style=cIsDamage>+50% damage</style>.");
@@ -811,7 +809,7 @@ namespace Escanor
             skillDef.skillNameToken = "ESCANOR_M2Alt";
 
             AddSkillDef(skillDef);
-            Utils.AddAlt(primaryFamily, skillDef);
+            Utils.AddAlt(secondaryFamily, skillDef);
         }
 
         private void UtilitySetup()
@@ -858,14 +856,14 @@ namespace Escanor
 
 
             skillLocator.utility.SetFieldValue("_skillFamily", newFamily);
-            var primaryFamily = skillLocator.utility.skillFamily;
+            var utilityFamily = skillLocator.utility.skillFamily;
 
-            primaryFamily.variants[0] = new SkillFamily.Variant
+            utilityFamily.variants[0] = new SkillFamily.Variant
             {
                 skillDef = skillDef,
                 viewableNode = new ViewablesCatalog.Node(skillDef.skillNameToken, false, null)
             };
-            AddSkillFamily(primaryFamily);
+            AddSkillFamily(utilityFamily);
 
             LanguageAPI.Add("ESCANOR_WEAKNESS_KEYWORD", "<style=cKeywordName>Weakness</style><style=cSub>" + Environment.NewLine +
                                                         "<style=cIsHealth>-20 Armor</style>" + Environment.NewLine +
@@ -898,7 +896,7 @@ namespace Escanor
 
 
             AddSkillDef(skillDef);
-            Utils.AddAlt(primaryFamily, skillDef);
+            Utils.AddAlt(utilityFamily, skillDef);
         }
         private void SpecialSetup()
         {
@@ -936,14 +934,14 @@ namespace Escanor
             
 
             skillLocator.special.SetFieldValue("_skillFamily", newFamily);
-            var primaryFamily = skillLocator.special.skillFamily;
+            var specialFamily = skillLocator.special.skillFamily;
 
-            primaryFamily.variants[0] = new SkillFamily.Variant
+            specialFamily.variants[0] = new SkillFamily.Variant
             {
                 skillDef = skillDef,
                 viewableNode = new ViewablesCatalog.Node(skillDef.skillNameToken, false, null)
             };
-            AddSkillFamily(primaryFamily);
+            AddSkillFamily(specialFamily);
         }
         #endregion
 
