@@ -16,23 +16,21 @@ namespace Escanor
             masteryUnlock = NewUnlockable<MasteryUnlockable>("MASTERY", Assets.MainAssetBundle.LoadAsset<Sprite>("portrait"), "ESCANOR: Mastery", "As Escanor, beat the game or obliterate on Monsoon.");
         }
 
-        private static UnlockableDef NewUnlockable<T>(string AchievementIdentifier, Sprite Icon, string Title, string Description) where T : BaseAchievement
+        private static UnlockableDef NewUnlockable<T>(string achievementIdentifier, Sprite icon, string title, string description) where T : BaseAchievement
         {
             string prefix = "ACHIEVEMENT_ESCANOR_";
             UnlockableDef unlockableDef = ScriptableObject.CreateInstance<UnlockableDef>();
-            string langName = prefix + AchievementIdentifier + "_NAME";
-            string langDesc = prefix + AchievementIdentifier + "_DESCRIPTION";
-            LanguageAPI.Add(langName, Title);
-            LanguageAPI.Add(langDesc, Description);
+            string langName = prefix + achievementIdentifier + "_NAME";
+            string langDesc = prefix + achievementIdentifier + "_DESCRIPTION";
+            LanguageAPI.Add(langName, title);
+            LanguageAPI.Add(langDesc, description);
             Func<string> func = () => Language.GetStringFormatted("UNLOCKED_FORMAT", Language.GetString(langName), Language.GetString(langDesc));
-            Type type = typeof(T);
-            
-            unlockableDef.cachedName = prefix + AchievementIdentifier + "_UNLOCKABLE_ID";
+            unlockableDef.cachedName = prefix + achievementIdentifier + "_UNLOCKABLE_ID";
             
             unlockableDef.getHowToUnlockString = func;
             unlockableDef.getUnlockedString = func;
             
-            unlockableDef.achievementIcon = Icon;
+            unlockableDef.achievementIcon = icon;
 
             unlockableDef.sortScore = 200;
             unlockableDef.hidden = false;

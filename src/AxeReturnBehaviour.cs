@@ -46,11 +46,11 @@ namespace Escanor
                     position = hurtBox.healthComponent.body.corePosition;
                 }
 
-                CharacterBody hit = collision.collider.GetComponent<CharacterBody>();
-                if (hit && hit.healthComponent)
+                CharacterBody hitBody = collision.collider.GetComponent<CharacterBody>();
+                if (hitBody && hitBody.healthComponent)
                 {
-                    healthComponent = hit.healthComponent;
-                    position = hit.corePosition;
+                    healthComponent = hitBody.healthComponent;
+                    position = hitBody.corePosition;
                 }
             
                 if (healthComponent && NetworkServer.active)
@@ -78,12 +78,9 @@ namespace Escanor
         {
             if (behaviour && behaviour.axeReturn)
             {
-                if (behaviour.axeReturn)
-                {
-                    rigid.freezeRotation = false;
-                    rotate.enabled = true;
-                    rotate.fastRotationSpeed *= rotSpeed;
-                }
+                rigid.freezeRotation = false;
+                rotate.enabled = true;
+                rotate.fastRotationSpeed *= rotSpeed;
             }
         }
     }

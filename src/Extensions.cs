@@ -34,7 +34,7 @@ namespace Escanor
 
         public static float Mult(this float f,  float mult = 100f) => f * mult;
 
-        public static Color ToRGB255(this Color c, string title, string body) => new Color(c.r / 255f, c.g / 255f, c.b/ 255f);
+        public static Color ToRGB255(this Color c) => new Color(c.r / 255f, c.g / 255f, c.b/ 255f);
         public static void SetStrings(this TooltipProvider t, string title, string body)
         {
             t.overrideTitleText = title;

@@ -44,8 +44,7 @@ namespace Escanor
 
         private static void BossGroup_onBossGroupDefeatedServer(BossGroup bossGroup)
         {
-            string name = bossGroup.name;
-            if (name == "BrotherEncounter, Phase 4")
+            if (bossGroup.name == "BrotherEncounter, Phase 4")
             {
                 bossGroup.StartCoroutine(PlayVO(2f));
             }

@@ -52,14 +52,14 @@ namespace Escanor
             {
                 if (self.mainUIPanel && !powerupBar)
                 {
-                    RoR2.UI.HealthBar hb = self.mainUIPanel.GetComponentInChildren<RoR2.UI.HealthBar>();
+                    RoR2.UI.HealthBar healthBar = self.mainUIPanel.GetComponentInChildren<RoR2.UI.HealthBar>();
 
-                    if (hb)
+                    if (healthBar)
                     {
-                        Image[] bars = hb.gameObject.GetComponentsInChildren<Image>();
+                        Image[] bars = healthBar.gameObject.GetComponentsInChildren<Image>();
                         if (bars.Length == 5 && self.targetBodyObject && Util.HasEffectiveAuthority(self.targetBodyObject))
                         {
-                            AddBar(hb.gameObject);
+                            AddBar(healthBar.gameObject);
                         }
                     }
                 }

@@ -25,9 +25,6 @@ namespace Escanor
         public static readonly uint Play_Escanor_Slash_Hit = 49534335u;
         public static readonly uint Play_Escanor_Punch_Swing = 626274713u;
         public static readonly uint Play_Escanor_Slash_Swing = 1646158250u;
-        public Sounds()
-        {
-        }
     }
 
 }

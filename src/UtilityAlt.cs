@@ -60,8 +60,8 @@ namespace Escanor
             Ray aimRay = base.GetAimRay();
             if (base.characterDirection)
             {
-                Vector2 vector2;
-                if ((vector2 = Util.Vector3XZToVector2XY(aimRay.direction)) != Vector2.zero)
+                Vector2 vector2 = Util.Vector3XZToVector2XY(aimRay.direction);
+                if (vector2 != Vector2.zero)
                 {
                     vector2.Normalize();
                     Vector3 moveVector = new Vector3(vector2.x, 0f, vector2.y).normalized;

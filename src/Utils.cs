@@ -24,55 +24,55 @@ namespace Escanor
 {
     internal class Utils
     {
-        public static void AddAlt(SkillFamily skillFamily, SkillDef SkillDef)
+        public static void AddAlt(SkillFamily skillFamily, SkillDef skillDef)
         {
             Array.Resize(ref skillFamily.variants, skillFamily.variants.Length + 1);
             skillFamily.variants[skillFamily.variants.Length - 1] = new SkillFamily.Variant
             {
-                skillDef = SkillDef,
-                viewableNode = new ViewablesCatalog.Node(SkillDef.skillNameToken, false, null)
+                skillDef = skillDef,
+                viewableNode = new ViewablesCatalog.Node(skillDef.skillNameToken, false, null)
             };
         }
 
         public static BuffDef NewBuffDef(string name, bool stack, bool hidden, Sprite sprite, Color color)
         {
-            BuffDef Buff = ScriptableObject.CreateInstance<BuffDef>();
-            Buff.name = name;
-            Buff.canStack = stack;
-            Buff.isHidden = hidden;
-            Buff.iconSprite = sprite;
-            Buff.buffColor = color;
-            ContentAddition.AddBuffDef(Buff);
-            return Buff;
+            BuffDef buff = ScriptableObject.CreateInstance<BuffDef>();
+            buff.name = name;
+            buff.canStack = stack;
+            buff.isHidden = hidden;
+            buff.iconSprite = sprite;
+            buff.buffColor = color;
+            ContentAddition.AddBuffDef(buff);
+            return buff;
         }
 
         public static ObjectScaleCurve AddScaleComponent(GameObject target, float timeMax)
         {
-            ObjectScaleCurve ObjScale = target.AddComponent<ObjectScaleCurve>();
-            ObjScale.useOverallCurveOnly = true;
-            ObjScale.timeMax = timeMax;
-            ObjScale.overallCurve = AnimationCurve.Linear(0, 0, 1, 1);
-            return ObjScale;
+            ObjectScaleCurve scaleCurve = target.AddComponent<ObjectScaleCurve>();
+            scaleCurve.useOverallCurveOnly = true;
+            scaleCurve.timeMax = timeMax;
+            scaleCurve.overallCurve = AnimationCurve.Linear(0, 0, 1, 1);
+            return scaleCurve;
         }
 
         public static RotateAroundAxis AddRotationComponent(GameObject target, float speed, RotateAroundAxis.RotationAxis axis)
         {
-            RotateAroundAxis RotationController = target.AddComponent<RotateAroundAxis>();
-            RotationController.speed = RotateAroundAxis.Speed.Fast;
-            RotationController.fastRotationSpeed = speed;
-            RotationController.rotateAroundAxis = axis;
-            return RotationController;
+            RotateAroundAxis rotationController = target.AddComponent<RotateAroundAxis>();
+            rotationController.speed = RotateAroundAxis.Speed.Fast;
+            rotationController.fastRotationSpeed = speed;
+            rotationController.rotateAroundAxis = axis;
+            return rotationController;
         }
 
         public static GameObject NewDisplayModel(GameObject model, string name)
         {
-            GameObject NewDisplayModel = PrefabAPI.InstantiateClone(model, name, false);
-            UnityEngine.Object.Destroy(NewDisplayModel.GetComponentInChildren<ModelSkinController>());
-            NewDisplayModel.transform.GetChild(1).transform.localScale = Vector3.one * 0.75f;
-            return NewDisplayModel;
+            GameObject displayModel = PrefabAPI.InstantiateClone(model, name, false);
+            UnityEngine.Object.Destroy(displayModel.GetComponentInChildren<ModelSkinController>());
+            displayModel.transform.GetChild(1).localScale = Vector3.one * 0.75f;
+            return displayModel;
         }
 
-        internal static Sprite CreateSprite(Texture2D tex) => Sprite.Create(tex, new Rect(0f, 0f, (float)tex.width, (float)tex.height), new Vector2(0.5f, 0.5f), 128f);
+        internal static Sprite CreateSprite(Texture2D tex) => Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f), 128f);
 
         internal static LoadoutAPI.SkinDefInfo CreateNewSkinDefInfo(GameObject rootObject,string skinName, CharacterModel.RendererInfo[] rendererInfos, bool skin, bool powerup = false, UnlockableDef unlock = null)
         {
@@ -119,15 +119,14 @@ namespace Escanor
         {
             if (texture)
             {
-                Sprite s = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
-                return s;
+                return Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
             }
             return null;
         }
 
         public static GameObject FindInActiveObjectByName(string name)
         {
-            Transform[] objs = Resources.FindObjectsOfTypeAll<Transform>() as Transform[];
+            Transform[] objs = Resources.FindObjectsOfTypeAll<Transform>();
             for (int i = 0; i < objs.Length; i++)
             {
                 if (objs[i].hideFlags == HideFlags.None)
@@ -141,33 +140,32 @@ namespace Escanor
             return null;
         }
 
-        public static GameObject CreateHitbox(Transform parent, Vector3 scale, HitBoxGroup h)
+        public static GameObject CreateHitbox(Transform parent, Vector3 scale, HitBoxGroup hitBoxGroup)
         {
-            GameObject hitbox = new GameObject(h.groupName);
+            GameObject hitbox = new GameObject(hitBoxGroup.groupName);
             hitbox.transform.SetParent(parent);
             hitbox.transform.localPosition = Vector3.zero;
             hitbox.transform.localRotation = Quaternion.identity;
             hitbox.transform.localScale = scale;
-            HitBox hitp = hitbox.AddComponent<HitBox>();
+            HitBox hitBox = hitbox.AddComponent<HitBox>();
             hitbox.layer = LayerIndex.projectile.intVal;
-            Array.Resize(ref h.hitBoxes, h.hitBoxes.Length + 1);
-            h.hitBoxes[h.hitBoxes.Length - 1] = hitp;
+            Array.Resize(ref hitBoxGroup.hitBoxes, hitBoxGroup.hitBoxes.Length + 1);
+            hitBoxGroup.hitBoxes[hitBoxGroup.hitBoxes.Length - 1] = hitBox;
             return hitbox;
         }
 
-        public static GameObject CreateHitbox(string name, Transform parent, Vector3 scale, out HitBoxGroup h)
+        public static GameObject CreateHitbox(string name, Transform parent, Vector3 scale, out HitBoxGroup hitBoxGroup)
         {
             GameObject hitbox = new GameObject(name);
             hitbox.transform.SetParent(parent);
             hitbox.transform.localPosition = Vector3.zero;
             hitbox.transform.localRotation = Quaternion.identity;
             hitbox.transform.localScale = scale;
-            HitBoxGroup hitgroup = parent.gameObject.AddComponent<HitBoxGroup>();
-            HitBox hitp = hitbox.AddComponent<HitBox>();
+            hitBoxGroup = parent.gameObject.AddComponent<HitBoxGroup>();
+            HitBox hitBox = hitbox.AddComponent<HitBox>();
             hitbox.layer = LayerIndex.projectile.intVal;
-            hitgroup.hitBoxes = new HitBox[] { hitp };
-            hitgroup.groupName = name;
-            h = hitgroup;
+            hitBoxGroup.hitBoxes = new HitBox[] { hitBox };
+            hitBoxGroup.groupName = name;
             return hitbox;
         }
 
@@ -178,11 +176,11 @@ namespace Escanor
             hitbox.transform.localPosition = Vector3.zero;
             hitbox.transform.localRotation = Quaternion.identity;
             hitbox.transform.localScale = scale;
-            HitBoxGroup hitgroup = parent.gameObject.AddComponent<HitBoxGroup>();
-            HitBox hitp = hitbox.AddComponent<HitBox>();
+            HitBoxGroup hitBoxGroup = parent.gameObject.AddComponent<HitBoxGroup>();
+            HitBox hitBox = hitbox.AddComponent<HitBox>();
             hitbox.layer = LayerIndex.projectile.intVal;
-            hitgroup.hitBoxes = new HitBox[] { hitp };
-            hitgroup.groupName = name;
+            hitBoxGroup.hitBoxes = new HitBox[] { hitBox };
+            hitBoxGroup.groupName = name;
             return hitbox;
         }
 
@@ -249,7 +247,7 @@ namespace Escanor
 
         public static Material FindMaterial(string name)
         {
-            Material[] objs = Resources.FindObjectsOfTypeAll<Material>() as Material[];
+            Material[] objs = Resources.FindObjectsOfTypeAll<Material>();
             for (int i = 0; i < objs.Length; i++)
             {
                 if (objs[i].hideFlags == HideFlags.None)

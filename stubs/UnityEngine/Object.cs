@@ -238,7 +238,7 @@ namespace UnityEngine
 
     public static class Resources
     {
-        public static Object[] FindObjectsOfTypeAll<T>() where T : Object => Engine.live.Where(c => c && c.gameObject.inScene).OfType<T>().Cast<Object>().ToArray();
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object => Engine.live.Where(c => c && c.gameObject.inScene).OfType<T>().ToArray();
     }
 
     /// <summary>The game loop: runs scene objects' lifecycle, physics and coroutines, 50 steps a second.</summary>

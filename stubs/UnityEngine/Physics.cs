@@ -125,7 +125,7 @@ namespace UnityEngine
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 
         private static IEnumerable<Collider> Colliders(int mask) =>
-            Resources.FindObjectsOfTypeAll<Collider>().Cast<Collider>().Where(c => c.Live && (mask & (1 << c.gameObject.layer)) != 0);
+            Resources.FindObjectsOfTypeAll<Collider>().Where(c => c.Live && (mask & (1 << c.gameObject.layer)) != 0);
 
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask) => Raycast(ray.origin, ray.direction, out hit, maxDistance, layerMask);
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) => Raycast(ray.origin, ray.direction, out hit, maxDistance, DefaultRaycastLayers);
@@ -159,7 +159,7 @@ namespace UnityEngine
         /// <summary>Moves every non-kinematic rigidbody, with gravity, and reports its collisions with the ground and with colliders.</summary>
         internal static void Simulate(float dt)
         {
-            foreach (var rb in Resources.FindObjectsOfTypeAll<Rigidbody>().Cast<Rigidbody>().ToList())
+            foreach (var rb in Resources.FindObjectsOfTypeAll<Rigidbody>().ToList())
             {
                 if (!rb || rb.isKinematic || !rb.gameObject.activeInHierarchy) continue;
                 if (rb.useGravity) rb.velocity += gravity * dt;
